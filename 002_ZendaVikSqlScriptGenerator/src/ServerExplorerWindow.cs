@@ -66,6 +66,7 @@ namespace ZendaVik.SqlScriptGenerator
             serversExplorer.ImageList = imageList;
             serversExplorer.NodeMouseClick += new TreeNodeMouseClickEventHandler(serversExplorer_NodeMouseClick);
             ServerPanel.Controls.Add(serversExplorer);
+            serversExplorer.BringToFront();
           
         }
 
