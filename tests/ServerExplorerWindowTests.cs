@@ -1,3 +1,7 @@
+using System;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
 using System.Data.SqlClient;
 using Xunit;
 using ZendaVik.SqlScriptGenerator;
@@ -21,5 +25,44 @@ public class ServerExplorerWindowTests
         Assert.Equal("sa", login.UserID);
         Assert.Equal("secret", login.Password);
         Assert.Equal("", login.InitialCatalog);
+    }
+}
+
+public class ServerExplorerJobTests : IClassFixture<SqlServerFixture>
+{
+    readonly SqlServerFixture sqlServer;
+
+    public ServerExplorerJobTests(SqlServerFixture sqlServer)
+    {
+        this.sqlServer = sqlServer;
+    }
+
+    ServerExplorerWindow Explorer(string password)
+    {
+        return new ServerExplorerWindow { Servers = new[] { sqlServer.Server }, AauthenticationMethod = AuthenticationMethods.SqlServer, Username = "sa", Password = password };
+    }
+
+    [Fact]
+    public void ListsTheServersDatabases()
+    {
+        sqlServer.Execute("Shop", "CREATE TABLE Customers (Id INTEGER PRIMARY KEY, Name TEXT)");
+        sqlServer.Execute("Sales", "CREATE TABLE Orders (Id INTEGER)");
+        ServerExplorerWindow explorer = Explorer("secret");
+        explorer.Show();
+        TreeNode server = explorer.Controls[0].Controls.OfType<TreeView>().Single().Nodes.Cast<TreeNode>().Single();
+        Assert.Equal(sqlServer.Server, server.Text);
+        Assert.Equal(new[] { "master", "Sales", "Shop" }, server.Nodes.Cast<TreeNode>().Select(n => n.Text));
+        explorer.Close();
+    }
+
+    [Fact]
+    public void AWrongPasswordThrows()
+    {
+        Exception thrown = null;
+        ThreadExceptionEventHandler handler = (sender, e) => thrown = e.Exception;
+        Application.ThreadException += handler;
+        Explorer("wrong").Show();
+        Application.ThreadException -= handler;
+        Assert.IsType<SqlException>(thrown);
     }
 }
