@@ -43,15 +43,21 @@ public class ServerExplorerJobTests : IClassFixture<SqlServerFixture>
     }
 
     [Fact]
-    public void ListsTheServersDatabases()
+    public void ListsTheServersDatabasesAndRaisesTheOnePicked()
     {
         sqlServer.Execute("Shop", "CREATE TABLE Customers (Id INTEGER PRIMARY KEY, Name TEXT)");
         sqlServer.Execute("Sales", "CREATE TABLE Orders (Id INTEGER)");
         ServerExplorerWindow explorer = Explorer("secret");
         explorer.Show();
-        TreeNode server = explorer.Controls[0].Controls.OfType<TreeView>().Single().Nodes.Cast<TreeNode>().Single();
+        TreeNode server = Ui.Tree(explorer).Nodes.Cast<TreeNode>().Single();
         Assert.Equal(sqlServer.Server, server.Text);
         Assert.Equal(new[] { "master", "Sales", "Shop" }, server.Nodes.Cast<TreeNode>().Select(n => n.Text));
+        string picked = null;
+        explorer.OnDataBaseChanged += (sender, serverName, databaseName) => picked = serverName + "/" + databaseName;
+        Ui.Click(explorer, sqlServer.Server, null);
+        Assert.Null(picked);
+        Ui.Click(explorer, sqlServer.Server, "Sales");
+        Assert.Equal(sqlServer.Server + "/Sales", picked);
         explorer.Close();
     }
 

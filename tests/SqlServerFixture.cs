@@ -26,10 +26,14 @@ public sealed class SqlServerFixture : IDisposable
         process.StandardOutput.ReadLine();
     }
 
+    public string ConnectionString(string database)
+    {
+        return new SqlConnectionStringBuilder { DataSource = Server, InitialCatalog = database, UserID = "sa", Password = "secret" }.ConnectionString;
+    }
+
     public void Execute(string database, string sql)
     {
-        SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder { DataSource = Server, InitialCatalog = database, UserID = "sa", Password = "secret" };
-        using (SqlConnection connection = new SqlConnection(builder.ConnectionString))
+        using (SqlConnection connection = new SqlConnection(ConnectionString(database)))
         {
             connection.Open();
             new SqlCommand(sql, connection).ExecuteNonQuery();

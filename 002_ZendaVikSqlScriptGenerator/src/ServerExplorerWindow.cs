@@ -153,9 +153,9 @@ namespace ZendaVik.SqlScriptGenerator
             return builder.ConnectionString;
         }
 
-        private TreeNode[] LoadTables(string server, string database)
+        internal TreeNode[] LoadTables(string server, string database)
         {
-            String connectionString = GetConnectionString(server);
+            String connectionString = GetConnectionString(server, database);
             SqlConnection connection = new SqlConnection(connectionString);
             connection.Open();
 

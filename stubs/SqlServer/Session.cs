@@ -97,7 +97,11 @@ class Session(Stream stream, string dataFolder, string user, string password)
         connection.CreateFunction("DB_NAME", () => database);
         new SqliteCommand(@"CREATE TEMP TABLE sysdatabases (name, dbid, crdate);
 CREATE TEMP VIEW INFORMATION_SCHEMA_TABLES AS SELECT DB_NAME() AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, name AS TABLE_NAME,
-  CASE type WHEN 'view' THEN 'VIEW' ELSE 'BASE TABLE' END AS TABLE_TYPE FROM main.sqlite_master WHERE type IN ('table', 'view') AND name NOT LIKE 'sqlite%';", connection).ExecuteNonQuery();
+  CASE type WHEN 'view' THEN 'VIEW' ELSE 'BASE TABLE' END AS TABLE_TYPE FROM main.sqlite_master WHERE type IN ('table', 'view') AND name NOT LIKE 'sqlite%';
+CREATE TEMP VIEW INFORMATION_SCHEMA_KEY_COLUMN_USAGE AS SELECT 'PK_' || m.name AS CONSTRAINT_NAME, m.name AS TABLE_NAME, p.name AS COLUMN_NAME,
+  p.pk AS ORDINAL_POSITION FROM main.sqlite_master m, pragma_table_info(m.name) p WHERE m.type = 'table' AND p.pk > 0;
+CREATE TEMP VIEW INFORMATION_SCHEMA_TABLE_CONSTRAINTS AS SELECT DISTINCT CONSTRAINT_NAME, TABLE_NAME, 'PRIMARY KEY' AS CONSTRAINT_TYPE
+  FROM temp.INFORMATION_SCHEMA_KEY_COLUMN_USAGE;", connection).ExecuteNonQuery();
 
         Token(w, 0xE3, t => { t.Write((byte)1); VarChar(t, database); VarChar(t, "master"); });
         Token(w, 0xE3, t => { t.Write((byte)7); t.Write((byte)5); t.Write(Collation); t.Write((byte)0); });
