@@ -37,10 +37,6 @@ class Session(Stream stream, string dataFolder, string user, string password)
         }
         catch (IOException)
         {
-        }
-        finally
-        {
-            stream.Dispose();
             connection?.Dispose();
         }
     }
@@ -111,9 +107,7 @@ CREATE TEMP VIEW INFORMATION_SCHEMA_TABLE_CONSTRAINTS AS SELECT DISTINCT CONSTRA
         return true;
     }
 
-    /// <summary>
-    /// An sp_executesql call: the statement, the declarations, then the NVARCHAR parameters, each a value or NULL.
-    /// </summary>
+    // sp_executesql: the statement, the declarations, then NVARCHAR parameters, each a value or NULL.
     byte[] Rpc(byte[] m, int p)
     {
         p += BitConverter.ToUInt16(m, p) == 0xFFFF ? 6 : 4 + BitConverter.ToUInt16(m, p) * 2;
@@ -161,21 +155,18 @@ CREATE TEMP VIEW INFORMATION_SCHEMA_TABLE_CONSTRAINTS AS SELECT DISTINCT CONSTRA
     void FillDatabases()
     {
         new SqliteCommand("DELETE FROM temp.sysdatabases", connection).ExecuteNonQuery();
-        string[] files = Directory.GetFiles(dataFolder, "*.db");
-        Array.Sort(files);
+        string[] files = Directory.GetFiles(dataFolder, "*.db").Order().ToArray();
         for (int i = 0; i < files.Length; i++)
         {
             SqliteCommand insert = new SqliteCommand("INSERT INTO temp.sysdatabases VALUES (@name, @dbid, @crdate)", connection);
             insert.Parameters.AddWithValue("@name", Path.GetFileNameWithoutExtension(files[i]));
             insert.Parameters.AddWithValue("@dbid", i + 1);
-            insert.Parameters.AddWithValue("@crdate", File.GetCreationTime(files[i]).ToString("yyyy-MM-dd HH:mm:ss"));
+            insert.Parameters.AddWithValue("@crdate", File.GetCreationTime(files[i]));
             insert.ExecuteNonQuery();
         }
     }
 
-    /// <summary>
-    /// COLMETADATA, ROWs and DONE: bigint, float, varbinary(max) or nvarchar(max), by each column's first non-NULL value.
-    /// </summary>
+    // Columns are bigint, float, varbinary(max) or nvarchar(max), by their first non-NULL value.
     static void WriteResult(BinaryWriter w, SqliteDataReader reader, bool rpc)
     {
         List<object[]> rows = new List<object[]>();
@@ -195,12 +186,7 @@ CREATE TEMP VIEW INFORMATION_SCHEMA_TABLE_CONSTRAINTS AS SELECT DISTINCT CONSTRA
             w.Write(0);
             w.Write((ushort)1);
             w.Write(types[c]);
-            if (types[c] < 0xA5)
-                w.Write((byte)8);
-            else
-                w.Write((ushort)0xFFFF);
-            if (types[c] == 0xE7)
-                w.Write(Collation);
+            w.Write(types[c] < 0xA5 ? new byte[] { 8 } : types[c] == 0xA5 ? new byte[] { 0xFF, 0xFF } : new byte[] { 0xFF, 0xFF, 9, 4, 0xD0, 0, 0x34 });
             VarChar(w, reader.GetName(c));
         }
         foreach (object[] row in rows)
@@ -222,12 +208,10 @@ CREATE TEMP VIEW INFORMATION_SCHEMA_TABLE_CONSTRAINTS AS SELECT DISTINCT CONSTRA
                 {
                     byte[] data = row[c] as byte[] ?? Encoding.Unicode.GetBytes(Convert.ToString(row[c], CultureInfo.InvariantCulture));
                     w.Write((ulong)data.Length);
+                    w.Write(data.Length);
+                    w.Write(data);
                     if (data.Length > 0)
-                    {
-                        w.Write(data.Length);
-                        w.Write(data);
-                    }
-                    w.Write(0);
+                        w.Write(0);
                 }
             }
         }
