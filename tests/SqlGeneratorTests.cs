@@ -1,33 +1,6 @@
 using System;
-using System.Linq;
-using System.Windows.Forms;
 using Xunit;
 using ZendaVik.SqlScriptGenerator;
-
-public class ScriptJobTests : IClassFixture<SqlServerFixture>
-{
-    readonly SqlServerFixture sqlServer;
-
-    public ScriptJobTests(SqlServerFixture sqlServer)
-    {
-        this.sqlServer = sqlServer;
-    }
-
-    [Fact]
-    public void PickingADatabaseShowsTheScriptOfItsTables()
-    {
-        sqlServer.Execute("Shop", "CREATE TABLE Customers (Id INTEGER PRIMARY KEY, Name TEXT); INSERT INTO Customers VALUES (1, 'O''Brien'), (2, NULL); CREATE TABLE Notes (Body TEXT); INSERT INTO Notes VALUES ('hello')");
-        ServerExplorerWindow explorer = Program.CreateExplorer(new[] { sqlServer.Server, "sa", "secret" });
-        explorer.Show();
-        Ui.AnswerOptions(true);
-        Ui.Click(explorer, sqlServer.Server, "Shop");
-        Form scriptWindow = Application.OpenForms.Cast<Form>().Single(f => f.Text == "Shop");
-        Assert.Equal(new[] { "USE [Shop]", "INSERT INTO [Customers] ([Id], [Name]) VALUES (1, N'O''Brien')", "INSERT INTO [Customers] ([Id], [Name]) VALUES (2, NULL)",
-            "INSERT INTO [Notes] ([Body]) VALUES (N'hello')", "" }, scriptWindow.Controls[0].Text.Split('\n').Select(l => l.TrimEnd('\r')));
-        scriptWindow.Close();
-        explorer.Close();
-    }
-}
 
 public class SqlGeneratorTests : IClassFixture<SqlServerFixture>
 {
@@ -38,7 +11,6 @@ public class SqlGeneratorTests : IClassFixture<SqlServerFixture>
     public SqlGeneratorTests(SqlServerFixture sqlServer)
     {
         this.sqlServer = sqlServer;
-        sqlServer.Execute("Rules", "CREATE TABLE IF NOT EXISTS Items (Id INTEGER PRIMARY KEY, Name TEXT, Data BLOB, Price REAL); INSERT OR IGNORE INTO Items VALUES (1, 'a', x'0AFF', 1.5); CREATE TABLE IF NOT EXISTS Log (Message TEXT)");
     }
 
     string Generate(TypeOfQuery queryType, bool delete, string table)

@@ -6,7 +6,8 @@ using System.Net;
 using System.Net.Sockets;
 
 /// <summary>
-/// The SQL Server stand-in, started on a free port over a temporary folder, with the login sa/secret.
+/// The SQL Server stand-in, started on a free port over a temporary folder, with the login sa/secret,
+/// the database Shop for the jobs and Rules for the generator's rules.
 /// </summary>
 public sealed class SqlServerFixture : IDisposable
 {
@@ -24,6 +25,8 @@ public sealed class SqlServerFixture : IDisposable
         string standIn = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll");
         process = Process.Start(new ProcessStartInfo("dotnet", string.Format("\"{0}\" {1} \"{2}\" sa secret", standIn, port, folder)) { UseShellExecute = false, RedirectStandardOutput = true });
         process.StandardOutput.ReadLine();
+        Execute("Shop", "CREATE TABLE Customers (Id INTEGER PRIMARY KEY, Name TEXT); INSERT INTO Customers VALUES (1, 'O''Brien'), (2, NULL); CREATE TABLE Notes (Body TEXT); INSERT INTO Notes VALUES ('hi')");
+        Execute("Rules", "CREATE TABLE Items (Id INTEGER PRIMARY KEY, Name TEXT, Data BLOB, Price REAL); INSERT INTO Items VALUES (1, 'a', x'0AFF', 1.5); CREATE TABLE Log (Message TEXT)");
     }
 
     public string ConnectionString(string database)
@@ -31,7 +34,7 @@ public sealed class SqlServerFixture : IDisposable
         return new SqlConnectionStringBuilder { DataSource = Server, InitialCatalog = database, UserID = "sa", Password = "secret" }.ConnectionString;
     }
 
-    public void Execute(string database, string sql)
+    void Execute(string database, string sql)
     {
         using (SqlConnection connection = new SqlConnection(ConnectionString(database)))
         {

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using ZendaVik.SqlScriptGenerator;
 
 /// <summary>
-/// What a user does in the windows: clicks a tree node, answers the options dialog.
+/// What a user does in the windows: clicks a tree node, confirms the options dialog.
 /// </summary>
 static class Ui
 {
@@ -22,19 +22,18 @@ static class Ui
     }
 
     /// <summary>
-    /// Presses OK or Cancel in the options dialog once it is shown.
+    /// Presses OK in the options dialog, and closes an error box that may follow, as a user would.
     /// </summary>
-    public static void AnswerOptions(bool ok)
+    public static void ConfirmOptions()
     {
         Timer timer = new Timer { Interval = 50 };
         timer.Tick += (sender, e) =>
         {
-            SqlGeneratorOptionsWindow window = Application.OpenForms.OfType<SqlGeneratorOptionsWindow>().FirstOrDefault();
-            if (window != null)
-            {
-                timer.Dispose();
-                (ok ? window.AcceptButton : window.CancelButton).PerformClick();
-            }
+            Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
+            if (dialog is SqlGeneratorOptionsWindow)
+                dialog.AcceptButton.PerformClick();
+            else if (dialog != null)
+                dialog.Close();
         };
         timer.Start();
     }

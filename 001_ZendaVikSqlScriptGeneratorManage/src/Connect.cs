@@ -95,10 +95,9 @@ namespace ZendaVik.SqlScriptGenerator.Management
 
         private string GetNodeName(string name, string currentElementSelect)
         {
-            // Matches name[@Name='value'] in the node context. The group is greedy, so with later
-            // quoted segments on the same line it reaches the last closing quote instead of the
-            // first one.
-            string pattern = name+"\\[\\@Name='(.+)'";
+            // Matches name[@Name='value'] in the node context. The group is lazy, so it stops at the
+            // first closing quote even when later quoted segments follow.
+            string pattern = name+"\\[\\@Name='(.+?)'";
             Match m=Regex.Match(currentElementSelect, pattern);
             // Returns an empty string rather than null when there is no match, which lets callers
             // test Length without a null check.
