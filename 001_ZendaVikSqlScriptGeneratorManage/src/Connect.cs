@@ -66,6 +66,7 @@ namespace ZendaVik.SqlScriptGenerator.Management
                 scriptMenu.Server = server;
                 scriptMenu.Database = database;
                 scriptMenu.Table = table;
+                scriptMenu.ConnectionInfo = node == null ? null : node.Connection;
             }
             
         }

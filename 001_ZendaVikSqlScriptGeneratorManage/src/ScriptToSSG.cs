@@ -21,6 +21,7 @@ namespace ZendaVik.SqlScriptGenerator.Management
         string server;
         string database;
         string table;
+        UIConnectionInfo connectionInfo;
         public string Server
         {
             get { return server; }
@@ -37,6 +38,12 @@ namespace ZendaVik.SqlScriptGenerator.Management
             get { return table; }
             set { table = value; }
         }
+
+        public UIConnectionInfo ConnectionInfo
+        {
+            get { return connectionInfo; }
+            set { connectionInfo = value; }
+        }
         public ScriptToSSG(DTE2 applicationObject,
             string text)
         {
@@ -46,11 +53,8 @@ namespace ZendaVik.SqlScriptGenerator.Management
 
         protected override void Invoke()
         {
-            // The connection comes from the currently active window, so the script targets
-            // whatever server that window is connected to, while Database and Table come from the
-            // browser selection.
+            // The connection, Database and Table all come from the browser selection.
             IScriptFactory scriptFactory = ServiceCache.ScriptFactory;
-            UIConnectionInfo connectionInfo = scriptFactory.CurrentlyActiveWndConnectionInfo.UIConnectionInfo;
             string generatedScript = GenerateScript(connectionInfo);
             // A null or empty result means the dialog was cancelled or generation failed, so no
             // query window is opened.
@@ -158,7 +162,7 @@ namespace ZendaVik.SqlScriptGenerator.Management
         {
 
             IScriptFactory scriptFactory = ServiceCache.ScriptFactory;
-            scriptFactory.CreateNewBlankScript(ScriptType.Sql, scriptFactory.CurrentlyActiveWndConnectionInfo.UIConnectionInfo, null);
+            scriptFactory.CreateNewBlankScript(ScriptType.Sql, connectionInfo, null);
         }
     }
 }

@@ -23,7 +23,7 @@ public class Ssms : RealProxy, IRemotingTypeInfo, IScriptFactory
     }
 
     public string TypeName { get; set; }
-    public CurrentlyActiveWndConnectionInfo CurrentlyActiveWndConnectionInfo { get; } = new CurrentlyActiveWndConnectionInfo();
+    public CurrentlyActiveWndConnectionInfo CurrentlyActiveWndConnectionInfo { get; set; }
 
     public bool CanCastTo(Type fromType, object o)
     {
@@ -44,6 +44,7 @@ public class Ssms : RealProxy, IRemotingTypeInfo, IScriptFactory
     public void CreateNewBlankScript(ScriptType scriptType, UIConnectionInfo connectionInfo, IDbConnection connection)
     {
         queryWindow = new StringBuilder();
+        CurrentlyActiveWndConnectionInfo = new CurrentlyActiveWndConnectionInfo { UIConnectionInfo = connectionInfo };
     }
 
     static void Main(string[] args)
@@ -55,7 +56,6 @@ public class Ssms : RealProxy, IRemotingTypeInfo, IScriptFactory
     public static string Run(string[] args)
     {
         Ssms ssms = new Ssms();
-        ssms.CurrentlyActiveWndConnectionInfo.UIConnectionInfo = new UIConnectionInfo { ServerName = args[0], AuthenticationType = 1, UserName = args[1], Password = args[2] };
         ServiceCache.ScriptFactory = ssms;
         ObjectExplorer objectExplorer = new ObjectExplorer();
         ServiceCache.ObjectExplorer = objectExplorer;
@@ -68,7 +68,7 @@ public class Ssms : RealProxy, IRemotingTypeInfo, IScriptFactory
             context += "/Database[@Name='" + args[3] + "']";
         if (args.Length > 4)
             context += "/Table[@Name='" + args[4] + "' and @Schema='dbo']";
-        Node node = new Node { Context = context };
+        Node node = new Node { Context = context, Connection = new UIConnectionInfo { ServerName = args[0], AuthenticationType = 1, UserName = args[1], Password = args[2] } };
         objectExplorer.Select(node);
         foreach (ToolsMenuItemBase entry in node.Menu.Children)
             entry.Click();

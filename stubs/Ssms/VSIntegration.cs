@@ -47,6 +47,7 @@ namespace Microsoft.SqlServer.Management.UI.VSIntegration.ObjectExplorer
     public interface INodeInformation
     {
         string Context { get; }
+        UIConnectionInfo Connection { get; }
         object GetService(Type serviceType);
     }
 
@@ -88,6 +89,7 @@ namespace Microsoft.SqlServer.Management.UI.VSIntegration.ObjectExplorer
     {
         public HierarchyObject Menu = new HierarchyObject();
         public string Context { get; set; }
+        public UIConnectionInfo Connection { get; set; }
 
         public object GetService(Type serviceType)
         {
