@@ -120,12 +120,14 @@ namespace ZendaVik.SqlScriptGenerator.Management
       
         private string[] GetTables(string connectionString)
         {
-            SqlConnection conn = new SqlConnection(connectionString);
-            conn.Open();
-            // Restrictions are catalog, schema, table name and table type; limiting the type to
-            // "BASE TABLE" leaves views out.
-            DataTable schemaTable = conn.GetSchema("Tables", new string[4] { database, null, null, "BASE TABLE" });
-            conn.Close();
+            DataTable schemaTable;
+            using (SqlConnection conn = new SqlConnection(connectionString))
+            {
+                conn.Open();
+                // Restrictions are catalog, schema, table name and table type; limiting the type to
+                // "BASE TABLE" leaves views out.
+                schemaTable = conn.GetSchema("Tables", new string[4] { database, null, null, "BASE TABLE" });
+            }
             string[] tables = new string[schemaTable.Rows.Count];
             int i = 0;
             foreach (DataRow dr in schemaTable.Rows)

@@ -95,10 +95,12 @@ namespace ZendaVik.SqlScriptGenerator
         {
             string connectionString = GetConnectionString(serverName);
             // Open failures propagate to the caller, and during Load nothing catches them.
-            SqlConnection connection = new SqlConnection(connectionString);
-            connection.Open();
-            DataTable databases = connection.GetSchema("Databases");
-            connection.Close();
+            DataTable databases;
+            using (SqlConnection connection = new SqlConnection(connectionString))
+            {
+                connection.Open();
+                databases = connection.GetSchema("Databases");
+            }
 
             TreeNode serverNode = serversExplorer.Nodes.Add(serverName);
             serverNode.ImageKey = "server";
@@ -156,13 +158,15 @@ namespace ZendaVik.SqlScriptGenerator
         internal TreeNode[] LoadTables(string server, string database)
         {
             String connectionString = GetConnectionString(server, database);
-            SqlConnection connection = new SqlConnection(connectionString);
-            connection.Open();
+            DataTable tables;
+            using (SqlConnection connection = new SqlConnection(connectionString))
+            {
+                connection.Open();
 
-            // Restrictions are catalog, schema, table name and table type; nulls leave schema and
-            // name unfiltered, and "BASE TABLE" excludes views.
-            DataTable tables = connection.GetSchema("Tables", new string[] { database, null, null, "BASE TABLE" });
-            connection.Close();
+                // Restrictions are catalog, schema, table name and table type; nulls leave schema and
+                // name unfiltered, and "BASE TABLE" excludes views.
+                tables = connection.GetSchema("Tables", new string[] { database, null, null, "BASE TABLE" });
+            }
             List<TreeNode> tableNodes = new List<TreeNode>();
 
             foreach (DataRow table in tables.Rows)
