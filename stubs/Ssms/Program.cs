@@ -23,7 +23,6 @@ public class Ssms : RealProxy, IRemotingTypeInfo, IScriptFactory
     }
 
     public string TypeName { get; set; }
-    public CurrentlyActiveWndConnectionInfo CurrentlyActiveWndConnectionInfo { get; set; }
 
     public bool CanCastTo(Type fromType, object o)
     {
@@ -44,7 +43,6 @@ public class Ssms : RealProxy, IRemotingTypeInfo, IScriptFactory
     public void CreateNewBlankScript(ScriptType scriptType, UIConnectionInfo connectionInfo, IDbConnection connection)
     {
         queryWindow = new StringBuilder();
-        CurrentlyActiveWndConnectionInfo = new CurrentlyActiveWndConnectionInfo { UIConnectionInfo = connectionInfo };
     }
 
     static void Main(string[] args)

@@ -24,14 +24,8 @@ namespace Microsoft.SqlServer.Management.UI.VSIntegration.Editors
 {
     public enum ScriptType { Sql }
 
-    public class CurrentlyActiveWndConnectionInfo
-    {
-        public UIConnectionInfo UIConnectionInfo;
-    }
-
     public interface IScriptFactory
     {
-        CurrentlyActiveWndConnectionInfo CurrentlyActiveWndConnectionInfo { get; }
         void CreateNewBlankScript(ScriptType scriptType, UIConnectionInfo connectionInfo, IDbConnection connection);
     }
 }
