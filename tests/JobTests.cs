@@ -25,7 +25,7 @@ public class JobTests : IClassFixture<SqlServerFixture>
         ServerExplorerWindow explorer = new ServerExplorerWindow();
         SqlConnectionStringBuilder windows = new SqlConnectionStringBuilder(explorer.GetConnectionString("srv", "Shop"));
         Assert.Equal(new object[] { "srv", "Shop", true }, new object[] { windows.DataSource, windows.InitialCatalog, windows.IntegratedSecurity });
-        explorer.AauthenticationMethod = AuthenticationMethods.SqlServer;
+        explorer.AuthenticationMethod = AuthenticationMethods.SqlServer;
         explorer.Username = "sa";
         explorer.Password = "secret";
         SqlConnectionStringBuilder login = new SqlConnectionStringBuilder(explorer.GetConnectionString("srv"));
@@ -35,7 +35,7 @@ public class JobTests : IClassFixture<SqlServerFixture>
     [Fact]
     public void TheExplorerListsTheDatabasesAndRaisesTheOnePicked()
     {
-        ServerExplorerWindow explorer = new ServerExplorerWindow { Servers = new[] { sqlServer.Server }, AauthenticationMethod = AuthenticationMethods.SqlServer, Username = "sa", Password = "secret" };
+        ServerExplorerWindow explorer = new ServerExplorerWindow { Servers = new[] { sqlServer.Server }, AuthenticationMethod = AuthenticationMethods.SqlServer, Username = "sa", Password = "secret" };
         explorer.Show();
         TreeNode server = Ui.Tree(explorer).Nodes.Cast<TreeNode>().Single();
         Assert.Equal(sqlServer.Server, server.Text);

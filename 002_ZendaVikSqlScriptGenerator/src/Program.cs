@@ -21,7 +21,7 @@ namespace ZendaVik.SqlScriptGenerator
             explorer.Servers = new string[] { args[0] };
             if (args.Length > 2)
             {
-                explorer.AauthenticationMethod = AuthenticationMethods.SqlServer;
+                explorer.AuthenticationMethod = AuthenticationMethods.SqlServer;
                 explorer.Username = args[1];
                 explorer.Password = args[2];
             }

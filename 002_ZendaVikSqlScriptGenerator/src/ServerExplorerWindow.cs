@@ -32,7 +32,7 @@ namespace ZendaVik.SqlScriptGenerator
             set { servers = value; }
         }
 
-        public AuthenticationMethods AauthenticationMethod
+        public AuthenticationMethods AuthenticationMethod
         {
             get { return authenticationMethod; }
             set { authenticationMethod = value; }
@@ -80,8 +80,8 @@ namespace ZendaVik.SqlScriptGenerator
         /// </summary>
         private void serversExplorer_NodeMouseClick(object sender, TreeNodeMouseClickEventArgs e)
         {
-            String p = (String) e.Node.Tag;
-            if (p == "DatabaseName" && OnDataBaseChanged != null)
+            String tag = (String) e.Node.Tag;
+            if (tag == "DatabaseName" && OnDataBaseChanged != null)
             {
                 OnDataBaseChanged(this, servers[0], e.Node.Text);
             }
