@@ -141,7 +141,6 @@ namespace ZendaVik.SqlScriptGenerator.Management
 
         private string GetConnectionString(UIConnectionInfo connectionInfo)
         {
-            string cs;
             SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder();
             builder.DataSource = connectionInfo.ServerName ?? string.Empty;
             builder.InitialCatalog = database ?? string.Empty;
@@ -156,8 +155,7 @@ namespace ZendaVik.SqlScriptGenerator.Management
                 builder.UserID = connectionInfo.UserName ?? string.Empty;
                 builder.Password = connectionInfo.Password ?? string.Empty;
             }
-            cs = builder.ConnectionString;
-            return cs;
+            return builder.ConnectionString;
         }
 
         private void InsertToNewWindow(string script)
