@@ -113,7 +113,9 @@ namespace ZendaVik.SqlScriptGenerator.Management
         /// <seealso class='IDTExtensibility2' />
         public void OnDisconnection(ext_DisconnectMode disconnectMode, ref Array custom)
         {
-            ((IObjectExplorerEventProvider)ServiceCache.GetObjectExplorer().GetService(typeof(IObjectExplorerEventProvider))).SelectionChanged -= OnSelectionChanged;
+            IObjectExplorerEventProvider provider = (IObjectExplorerEventProvider)
+                ServiceCache.GetObjectExplorer().GetService(typeof(IObjectExplorerEventProvider));
+            provider.SelectionChanged -= new NodesChangedEventHandler(OnSelectionChanged);
         }
 
         /// <summary>Implements the OnAddInsUpdate method of the IDTExtensibility2 interface. Receives notification that the collection of Add-ins has changed.</summary>
